@@ -19,7 +19,8 @@ namespace App
         /// </summary>
         private Color[] palette = new Color[] { Color.FromRgb(192, 57, 43), Color.FromRgb(41, 128, 185), Color.FromRgb(39, 174, 96), Color.FromRgb(142, 68, 173), Color.FromRgb(211, 84, 0) };
         /// <summary>
-        /// One topic per subfolder of Topics, sorted by name; a topic's pos is its index here.
+        /// One topic per subfolder of Topics with at least two files, sorted by name; a topic's pos
+        /// is its index here.
         /// </summary>
         private List<CollectionTopic> topics = new List<CollectionTopic>();
         private Dictionary<string, int> highScores = new Dictionary<string, int>();
@@ -34,7 +35,10 @@ namespace App
             DirectoryInfo topicsDir = new DirectoryInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Topics"));
             foreach (DirectoryInfo dir in topicsDir.GetDirectories().OrderBy(d => d.Name))
             {
-                topics.Add(new CollectionTopic { Path = dir.FullName, Name = dir.Name });
+                // TestScreen needs a second file for each question's other answer, so only folders
+                // with at least two files, counted the way it lists them, become topics.
+                if (dir.GetFiles("*.*", SearchOption.AllDirectories).Length > 1)
+                    topics.Add(new CollectionTopic { Path = dir.FullName, Name = dir.Name });
             }
             if (File.Exists(highScorePath))
             {
