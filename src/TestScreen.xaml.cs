@@ -39,7 +39,7 @@ namespace _garvaTec
         private ANSWER Solution = ANSWER.NONE;
         private QUESTION_TYPE QuestionType;
         private int smallLife = 0;
-        private int i = 0;
+        private int questionIndex = 0;
         private int trueQuestion = 0;
         private System.Windows.Threading.DispatcherTimer dispatcherTimer = new System.Windows.Threading.DispatcherTimer();
         private System.Windows.Threading.DispatcherTimer waitTimer = new System.Windows.Threading.DispatcherTimer();
@@ -385,7 +385,7 @@ namespace _garvaTec
                 ++trueQuestion;
                 Score.Content = "Score " + trueQuestion;
                 // The last file ends the test even after a correct answer.
-                if (i != info.Length - 1)
+                if (questionIndex != info.Length - 1)
                     State = STATE.SHOW_TRUE_FALSE;
                 else State = STATE.SHOW_RESULT;
             }
@@ -397,7 +397,7 @@ namespace _garvaTec
                     State = STATE.SHOW_RESULT;
                 else
                 {
-                    if (i != info.Length - 1)
+                    if (questionIndex != info.Length - 1)
                         State = STATE.SHOW_TRUE_FALSE;
                     else State = STATE.SHOW_RESULT;
                 }
@@ -415,11 +415,11 @@ namespace _garvaTec
                     {
                         // This text is overwritten at once by generateNewQuestion, which gets the
                         // already incremented index.
-                        CountQuestion.Content = "Question " + (i + 1) + " / " + info.Length;
+                        CountQuestion.Content = "Question " + (questionIndex + 1) + " / " + info.Length;
                         State = STATE.IN_QUESTION_ASKING;
-                        // i is advanced before the question is built, so assignAnswer later sees
-                        // the new index when checking for the last file.
-                        generateNewQuestion(++i);
+                        // questionIndex is advanced before the question is built, so assignAnswer
+                        // later sees the new index when checking for the last file.
+                        generateNewQuestion(++questionIndex);
                         startTimer();
                         break;
                     }
