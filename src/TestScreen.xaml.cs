@@ -218,7 +218,7 @@ namespace _garvaTec
             {
                 // The article is "an" when the name starts with one of these vowels, otherwise
                 // "a".
-                QuestionLabel.Content = "I am " + ((new string(new char[] {'u','e','o','a','i','U','E','O','A','I'}).Contains(this.name[i][0])) ? "an ":"a " ) + this.name[i] + ", where am I ?";
+                QuestionLabel.Content = "I am " + (("ueoaiUEOAI".Contains(this.name[i][0])) ? "an ":"a " ) + this.name[i] + ", where am I ?";
 
                 if (Solution == ANSWER.ONE)
                 {
